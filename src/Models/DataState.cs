@@ -1,0 +1,9 @@
+namespace CyteDex.Desktop.Models
+{
+    public enum DataState
+    {
+        Loading,
+        Success,
+        Error,
+    }
+}

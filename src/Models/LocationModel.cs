@@ -1,0 +1,7 @@
+namespace CyteDex.Desktop.Models
+{
+    public class LocationModel
+    {
+        public string Name { get; init; } = "";
+    }
+}
