@@ -43,4 +43,16 @@ namespace MahApps.Metro.IconPacks
             set => SetValue(KindProperty, value);
         }
     }
+
+    public class PackIconFontAwesome : Control
+    {
+        public static readonly DependencyProperty KindProperty =
+            DependencyProperty.Register(nameof(Kind), typeof(PackIconFontAwesomeKind), typeof(PackIconFontAwesome));
+
+        public PackIconFontAwesomeKind Kind
+        {
+            get => (PackIconFontAwesomeKind)GetValue(KindProperty);
+            set => SetValue(KindProperty, value);
+        }
+    }
 }
