@@ -1,5 +1,6 @@
 // Stand-in for the MahApps.Metro.IconPacks package, which the package registry here does not
 // serve. It holds only the controls and icon kinds that the program names, and draws no glyph.
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
@@ -32,27 +33,20 @@ namespace MahApps.Metro.IconPacks
         VirusSolid,
     }
 
-    public class PackIconMaterial : Control
+    /// <summary>An icon control whose Kind names the glyph; the stand-in draws none.</summary>
+    public abstract class PackIconBase<TKind> : Control where TKind : struct, Enum
     {
         public static readonly DependencyProperty KindProperty =
-            DependencyProperty.Register(nameof(Kind), typeof(PackIconMaterialKind), typeof(PackIconMaterial));
+            DependencyProperty.Register(nameof(Kind), typeof(TKind), typeof(PackIconBase<TKind>));
 
-        public PackIconMaterialKind Kind
+        public TKind Kind
         {
-            get => (PackIconMaterialKind)GetValue(KindProperty);
+            get => (TKind)GetValue(KindProperty);
             set => SetValue(KindProperty, value);
         }
     }
 
-    public class PackIconFontAwesome : Control
-    {
-        public static readonly DependencyProperty KindProperty =
-            DependencyProperty.Register(nameof(Kind), typeof(PackIconFontAwesomeKind), typeof(PackIconFontAwesome));
+    public class PackIconMaterial : PackIconBase<PackIconMaterialKind> { }
 
-        public PackIconFontAwesomeKind Kind
-        {
-            get => (PackIconFontAwesomeKind)GetValue(KindProperty);
-            set => SetValue(KindProperty, value);
-        }
-    }
+    public class PackIconFontAwesome : PackIconBase<PackIconFontAwesomeKind> { }
 }
