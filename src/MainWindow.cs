@@ -36,7 +36,7 @@ namespace CyteDex.Desktop
             var workArea = SystemParameters.WorkArea;
             this.Left = workArea.Right - this.Width;
             // The tab sits against the right edge of the work area, vertically centred.
-            this.Top = (workArea.Height - this.Height) / 2;
+            this.Top = workArea.Top + (workArea.Height - this.Height) / 2;
             this.IsEnabled = true;
 
             // Not awaited, so loading does not block the window; the panel shows its loading state
